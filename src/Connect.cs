@@ -17,6 +17,31 @@ namespace MCXDoc
 		{
 		}
 
+		/// <summary>Implements the OnConnection method of the IDTExtensibility2 interface. Receives notification that the Add-in is being loaded.</summary>
+		/// <param term='application'>Root object of the host application.</param>
+		/// <param term='connectMode'>Describes how the Add-in is being loaded.</param>
+		/// <param term='addInInst'>Object representing this Add-in.</param>
+		/// <param term='custom'>Array of parameters that are host application specific.</param>
+		/// <seealso class='IDTExtensibility2' />
+		public void OnConnection(object application, Extensibility.ext_ConnectMode connectMode, object addInInst, ref System.Array custom)
+		{
+			_Application = (_DTE) application;
+			_Instance = (AddIn) addInInst;
+			if(connectMode == Extensibility.ext_ConnectMode.ext_cm_UISetup)
+			{
+				object[]	contextGUIDS = new object[] { };
+				_Application.Commands.AddNamedCommand(_Instance, "MCXDoc", "MCXDoc", "Executes the command for MCXDoc", true, 59, ref contextGUIDS, (int) vsCommandStatus.vsCommandStatusSupported + (int) vsCommandStatus.vsCommandStatusEnabled);
+			}
+
+			_TextEditEvents = _Application.Events.get_TextEditorEvents(null);
+			_TextEditEvents.LineChanged += new _dispTextEditorEvents_LineChangedEventHandler(_TextEditEvents_LineChanged);
+
+			_BuildEvents = _Application.Events.BuildEvents;
+			_BuildEvents.OnBuildBegin += new _dispBuildEvents_OnBuildBeginEventHandler(_BuildEvents_OnBuildBegin);
+			_BuildEvents.OnBuildDone += new _dispBuildEvents_OnBuildDoneEventHandler(_BuildEvents_OnBuildDone);
+			_BuildEvents.OnBuildProjConfigDone += new _dispBuildEvents_OnBuildProjConfigDoneEventHandler(_BuildEvents_OnBuildProjConfigDone);
+		}
+
 		/// <summary>Implements the OnDisconnection method of the IDTExtensibility2 interface. Receives notification that the Add-in is being unloaded.</summary>
 		/// <param term='disconnectMode'>Describes how the Add-in is being unloaded.</param>
 		/// <param term='custom'>Array of parameters that are host application specific.</param>
