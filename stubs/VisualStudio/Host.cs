@@ -17,6 +17,10 @@ namespace VisualStudio
 		public List<AddIn>		AddIns = new List<AddIn>();
 		/// <summary>The named commands registered, each as "ProgID.Name".</summary>
 		public List<string>		CommandNames = new List<string>();
+		/// <summary>The documents open in the editor, by path.</summary>
+		public Dictionary<string, Document>	Documents = new Dictionary<string, Document>();
+		/// <summary>The document of the active window.</summary>
+		public Document			ActiveDocument;
 
 		/// <summary>Raised when the editor changes a line.</summary>
 		public event _dispTextEditorEvents_LineChangedEventHandler			LineChanged;
@@ -35,6 +39,10 @@ namespace VisualStudio
 		public Host				Commands => this;
 		/// <summary>The build's events.</summary>
 		public Host				BuildEvents => this;
+		/// <summary>The active window: the editor of the active document.</summary>
+		public Host				ActiveWindow => this;
+		/// <summary>The active window's selection: the caret of the active document.</summary>
+		public object			Selection => Dispatch.Wrap<TextSelection>(ActiveDocument.Caret);
 
 		/// <summary>The editor's events, for every text document whatever the filter.</summary>
 		public Host get_TextEditorEvents(object filter)
@@ -74,6 +82,30 @@ namespace VisualStudio
 				target.Exec(name, vsCommandExecOption.vsCommandExecOptionDoDefault, ref varIn, ref varOut, ref handled);
 			}
 			return handled;
+		}
+
+		/// <summary>The document of a file, opened when it is not open yet.</summary>
+		public Document Open(string path)
+		{
+			if(!Documents.ContainsKey(path))
+				Documents[path] = new Document(path);
+			return Documents[path];
+		}
+
+		/// <summary>Opens a file in the editor as the active document, with the caret at the end of the given line.</summary>
+		public void Edit(string path, int line)
+		{
+			ActiveDocument = Open(path);
+			ActiveDocument.Caret.Offset = ActiveDocument.LineStart(line);
+			ActiveDocument.Caret.EndOfLine();
+		}
+
+		/// <summary>Presses Enter: a newline at the caret, the caret on the new line, and LineChanged.</summary>
+		public void PressEnter()
+		{
+			Point			start = ActiveDocument.Caret.CreateEditPoint();
+			ActiveDocument.Caret.Insert("\n");
+			LineChanged?.Invoke(Dispatch.Wrap<TextPoint>(start), Dispatch.Wrap<TextPoint>(ActiveDocument.Caret), (int) vsTextChanged.vsTextChangedNewline);
 		}
 	}
 
