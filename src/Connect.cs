@@ -504,10 +504,10 @@ namespace MCXDoc
 				if(p.Kind == prjKindVCProject)
 				{
 					string s1 = p.ConfigurationManager.ActiveConfiguration.Properties.Item("ManagedExtensions").Value.ToString();
-					// Any Visual C++ project without managed extensions ends the whole pass,
-					// including projects not yet visited.
+					// A Visual C++ project without managed extensions is passed over, like a project
+					// that is not Visual C++.
 					if(s1 != "True")
-						return;
+						continue;
 					if(!done)
 					{
 						OutputText("-------------- Generating XML Files --------------", "");
@@ -949,7 +949,7 @@ namespace MCXDoc
 						continue;
 				}
 
-				if(ep.Line <= 0)
+				if(ep.Line <= 1)
 					return xmlD;
 
 				if(lt == LineType.COMMENT)
@@ -976,7 +976,7 @@ namespace MCXDoc
 				}
 				// Reaching the top of the file before the block ends discards the comment and
 				// returns the empty document.
-				if(ep.Line <= 0)
+				if(ep.Line <= 1)
 					return xmlD;
 			}while(!found);
 
