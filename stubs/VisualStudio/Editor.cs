@@ -141,6 +141,24 @@ namespace VisualStudio
 			Offset += text.Length;
 		}
 
+		/// <summary>Finds text from here on, ignoring case as the options 0 ask: moves to the match, puts
+		/// endPoint after it and returns true; returns false when there is none.</summary>
+		public bool FindPattern(string pattern, int options, ref Point endPoint, ref object tags)
+		{
+			int				found = Document.Text.IndexOf(pattern, Offset, StringComparison.OrdinalIgnoreCase);
+			if(found < 0)
+				return false;
+			Offset = found;
+			endPoint = new Point(Document, found + pattern.Length);
+			return true;
+		}
+
+		/// <summary>Moves to the given point.</summary>
+		public void MoveToPoint(Point point)
+		{
+			Offset = point.Offset;
+		}
+
 		/// <summary>Deletes the next count characters, as far as the text goes.</summary>
 		public void Delete(object count)
 		{

@@ -2,6 +2,7 @@
 // the caller (the example, the tests) in place of its user.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using EnvDTE;
@@ -21,6 +22,10 @@ namespace VisualStudio
 		public Dictionary<string, Document>	Documents = new Dictionary<string, Document>();
 		/// <summary>The document of the active window.</summary>
 		public Document			ActiveDocument;
+		/// <summary>The projects of the solution, all of them active.</summary>
+		public List<Project>	Projects = new List<Project>();
+		/// <summary>The Output window.</summary>
+		public OutputWindow		Output = new OutputWindow();
 
 		/// <summary>Raised when the editor changes a line.</summary>
 		public event _dispTextEditorEvents_LineChangedEventHandler			LineChanged;
@@ -43,6 +48,16 @@ namespace VisualStudio
 		public Host				ActiveWindow => this;
 		/// <summary>The active window's selection: the caret of the active document.</summary>
 		public object			Selection => Dispatch.Wrap<TextSelection>(ActiveDocument.Caret);
+		/// <summary>The windows.</summary>
+		public Host				Windows => this;
+		/// <summary>The active projects.</summary>
+		public object			ActiveSolutionProjects => Projects.Select(Dispatch.Wrap<EnvDTE.Project>).ToArray();
+
+		/// <summary>A window by its kind: the Output window.</summary>
+		public OutputWindow Item(object kind)
+		{
+			return (string) kind == Constants.vsWindowKindOutput ? Output : null;
+		}
 
 		/// <summary>The editor's events, for every text document whatever the filter.</summary>
 		public Host get_TextEditorEvents(object filter)
@@ -106,6 +121,18 @@ namespace VisualStudio
 			Point			start = ActiveDocument.Caret.CreateEditPoint();
 			ActiveDocument.Caret.Insert("\n");
 			LineChanged?.Invoke(Dispatch.Wrap<TextPoint>(start), Dispatch.Wrap<TextPoint>(ActiveDocument.Caret), (int) vsTextChanged.vsTextChangedNewline);
+		}
+
+		/// <summary>Builds the solution: OnBuildBegin, OnBuildProjConfigDone a project with the success the
+		/// caller gave it, then OnBuildDone. Nothing is compiled.</summary>
+		public void Build(vsBuildAction action)
+		{
+			OnBuildBegin?.Invoke(vsBuildScope.vsBuildScopeSolution, action);
+			foreach(Project p in Projects)
+			{
+				OnBuildProjConfigDone?.Invoke(p.Name, p.ConfigurationName, "Win32", p.ConfigurationName, p.BuildSucceeds);
+			}
+			OnBuildDone?.Invoke(vsBuildScope.vsBuildScopeSolution, action);
 		}
 	}
 
