@@ -75,7 +75,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void DefinitionItsHeaderLacksIsNamedByItsParameterTypesAndLeftUndocumented()
+		public async Task DefinitionItsHeaderLacksIsNamedByItsParameterTypesAndLeftUndocumented()
 		{
 			string			dir = Directory.CreateTempSubdirectory().FullName;
 			File.WriteAllText(Path.Combine(dir, "Lib.h"), "\nnamespace Lib\n{\n}\n");
@@ -89,7 +89,8 @@ namespace Tests
 			run.Parameters.Add(new CodeElement(vsCMElement.vsCMElementParameter, "when", source, 1)).Type = new TypeRef { TypeKind = vsCMTypeRef.vsCMTypeRefOther, AsString = "DateTime", AsFullName = "System::DateTime" };
 			run.Parameters.Add(new CodeElement(vsCMElement.vsCMElementParameter, "text", source, 1)).Type = new TypeRef { TypeKind = vsCMTypeRef.vsCMTypeRefPointer, AsString = "StringBuilder __gc *", AsFullName = "System::Text::StringBuilder __gc *" };
 
-			Assert.True(Task.Run(() => _Host.Build(vsBuildAction.vsBuildActionBuild)).Wait(TimeSpan.FromSeconds(30)), "the build never ends");
+			Task			build = Task.Run(() => _Host.Build(vsBuildAction.vsBuildActionBuild));
+			Assert.Same(build, await Task.WhenAny(build, Task.Delay(TimeSpan.FromSeconds(30))));
 			Assert.Equal("<member name=\"M:Lib.Run(System.Int32,System.DateTime,System.Text.StringBuilder)\" />", XmlFile(lib)["doc"]["members"].InnerXml);
 			Assert.EndsWith(Done, _Host.Output.Text.ToString());
 		}
