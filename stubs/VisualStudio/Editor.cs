@@ -77,7 +77,14 @@ namespace VisualStudio
 		public int			LineLength => LineEnd - LineStart;
 
 		private int			LineStart => Offset == 0 ? 0 : Document.Text.LastIndexOf('\n', Offset - 1) + 1;
-		private int			LineEnd => Document.Text.IndexOf('\n', Offset) < 0 ? Document.Text.Length : Document.Text.IndexOf('\n', Offset);
+		private int			LineEnd
+		{
+			get
+			{
+				int			end = Document.Text.IndexOf('\n', Offset);
+				return end < 0 ? Document.Text.Length : end;
+			}
+		}
 
 		/// <summary>The selection's active end: the caret itself.</summary>
 		public Point		ActivePoint => this;

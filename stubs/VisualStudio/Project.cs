@@ -97,7 +97,7 @@ namespace VisualStudio
 		/// <summary>Adds a file of the project.</summary>
 		public ProjectItem Add(string path)
 		{
-			return ProjectItems.Add(new ProjectItem { ContainingProject = this, Path = path, Name = System.IO.Path.GetFileName(path) });
+			return ProjectItems.Add(new ProjectItem { ContainingProject = this, Path = path, Name = Path.GetFileName(path) });
 		}
 	}
 
