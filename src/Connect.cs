@@ -251,10 +251,13 @@ namespace MCXDoc
 		{
 			count = 0;
 			prevLine = "";
-			// EOF is never set, so this loop ends only when a nonblank line is found.
+			// EOF is never set: the loop ends at a nonblank line, or at the top of the file, which
+			// counts as a blank line above.
 			bool			EOF = false;
 			do
 			{
+				if(ep.Line <= 1)
+					return true;
 				ep.LineUp(1);
 				count = count-1;
 				ep.StartOfLine();
@@ -929,7 +932,9 @@ namespace MCXDoc
 			do
 			{
 				// Walks upward from the declaration; blank and attribute lines are passed over,
-				// and any other code line means the element has no comment.
+				// and any other code line, or the top of the file, means the element has no comment.
+				if(ep.Line <= 1)
+					return xmlD;
 				ep.LineUp(1);
 				ep.StartOfLine();
 				s = ep.GetText(ep.LineLength);
@@ -949,9 +954,6 @@ namespace MCXDoc
 						continue;
 				}
 
-				if(ep.Line <= 1)
-					return xmlD;
-
 				if(lt == LineType.COMMENT)
 					break;
 			}while(true);
@@ -964,6 +966,9 @@ namespace MCXDoc
 			bool	found = false;
 			do
 			{
+				// The block ends at the first line of the file at the latest.
+				if(ep.Line <= 1)
+					break;
 				ep.LineUp(1);
 				ep.StartOfLine();
 				s = ep.GetText(ep.LineLength);
@@ -974,10 +979,6 @@ namespace MCXDoc
 				{
 					al.Add(s.Substring(s.IndexOf("///")+3));
 				}
-				// Reaching the top of the file before the block ends discards the comment and
-				// returns the empty document.
-				if(ep.Line <= 1)
-					return xmlD;
 			}while(!found);
 
 			al.Reverse();

@@ -1,5 +1,7 @@
+using System;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using VisualStudio;
 using Xunit;
 
@@ -45,6 +47,17 @@ namespace Tests
 			string		text = Enter("Calc.h", "public:\n" + comment + "\n" + below + "\n", 2);
 
 			Assert.Equal("public:\n" + expected + "\n" + below + "\n", text);
+		}
+
+		[Theory]
+		[InlineData("///\npublic __gc class Adder\n", 1)]
+		[InlineData("\n\n///\npublic __gc class Adder\n", 3)]
+		public async Task CommentWithNothingButBlankLinesAboveGetsItsListing(string text, int line)
+		{
+			Task<string>	enter = Task.Run(() => Enter("Calc.h", text, line));
+			Assert.Same(enter, await Task.WhenAny(enter, Task.Delay(TimeSpan.FromSeconds(30))));
+
+			Assert.Equal(text.Replace("///\n", "///<summary>\n/// \n///</summary>\n"), enter.Result);
 		}
 
 		[Theory]

@@ -74,11 +74,15 @@ namespace Tests
 			Assert.EndsWith(Done, _Host.Output.Text.ToString());
 		}
 
-		[Fact]
-		public async Task DefinitionItsHeaderLacksIsNamedByItsParameterTypesAndLeftUndocumented()
+		[Theory]
+		[InlineData("\nnamespace Lib\n{\n}\n", " />")]
+		[InlineData("[Obsolete]\nvoid Run(int count);\n", " />")]
+		[InlineData("///<summary>Runs.</summary>\nvoid Run(int count);\n", "><summary>Runs.</summary></member>")]
+		[InlineData("///<summary>Runs.</summary>\n///<param name=\"count\">How often.</param>\nvoid Run(int count);\n", "><summary>Runs.</summary><param name=\"count\">How often.</param></member>")]
+		public async Task DefinitionIsNamedByItsParameterTypesAndTakesTheCommentAboveItInItsHeader(string headerText, string documentation)
 		{
 			string			dir = Directory.CreateTempSubdirectory().FullName;
-			File.WriteAllText(Path.Combine(dir, "Lib.h"), "\nnamespace Lib\n{\n}\n");
+			File.WriteAllText(Path.Combine(dir, "Lib.h"), headerText);
 			File.WriteAllText(Path.Combine(dir, "Lib.cpp"), "void Lib::Run(int count, DateTime when, System::Text::StringBuilder* text)\n{\n}\n");
 			Project			lib = new Project(_Host, Path.Combine(dir, "Lib.vcproj"), true);
 			ProjectItem		header = lib.Add(Path.Combine(dir, "Lib.h"));
@@ -91,7 +95,7 @@ namespace Tests
 
 			Task			build = Task.Run(() => _Host.Build(vsBuildAction.vsBuildActionBuild));
 			Assert.Same(build, await Task.WhenAny(build, Task.Delay(TimeSpan.FromSeconds(30))));
-			Assert.Equal("<member name=\"M:Lib.Run(System.Int32,System.DateTime,System.Text.StringBuilder)\" />", XmlFile(lib)["doc"]["members"].InnerXml);
+			Assert.Equal("<member name=\"M:Lib.Run(System.Int32,System.DateTime,System.Text.StringBuilder)\"" + documentation, XmlFile(lib)["doc"]["members"].InnerXml);
 			Assert.EndsWith(Done, _Host.Output.Text.ToString());
 		}
 	}
