@@ -376,19 +376,11 @@ namespace MCXDoc
 					al.Add("\n");
 				}
 
-				string		[]argarry = arg.Trim().Split(' ');
+				// The name is the last word before any default value: "int a", "const int x" and
+				// "int y = 0" give "a", "x" and "y".
+				string		[]argarry = arg.Split('=')[0].Trim().Split(' ');
 
-				string		Temp = "";
-				// With one or two words the last is the name ("int a" gives "a"); with three or
-				// more the second word is taken ("const int x" gives "int").
-				if(argarry.Length <= 2)
-				{
-					Temp = argarry[argarry.Length-1];
-				}
-				else
-				{
-					Temp = argarry[1];
-				}
+				string		Temp = argarry[argarry.Length-1];
 				string		arg1 = String.Format("{0}///<param name=\"{1}\"> </param>",
 									LeadingSpaces, Temp);
 				if(i < arglist.Length-1)
@@ -991,12 +983,13 @@ namespace MCXDoc
 
 			try
 			{
-				// Comment text that is not well-formed XML is dropped, leaving the member without
-				// documentation children.
+				// Comment text that is not well-formed XML is reported and dropped, leaving the
+				// member without documentation children.
 				dummy.InnerXml = s1.ToString();
 			}
-			catch(Exception)
+			catch(Exception ex)
 			{
+				OutputText(String.Format("Unable to read the comment of {0}: {1}", e.Name, ex.Message));
 			}
 
 			return xmlD;
