@@ -10,7 +10,7 @@ namespace MCXDoc
 	/// <summary>The object for implementing an Add-in.</summary>
 	/// <seealso class='IDTExtensibility2' />
 	[GuidAttribute("7778C18F-7EC3-4A18-9FBC-B6DBFA71B8A2"), ProgId("MCXDoc.Connect")]
-	public partial class Connect : IDTExtensibility2, IDTCommandTarget
+	public class Connect : IDTExtensibility2, IDTCommandTarget
 	{
 		/// <summary>Implements the constructor for the Add-in object. Place your initialization code within this method.</summary>
 		public Connect()
@@ -73,7 +73,7 @@ namespace MCXDoc
 		{
 			if( neededText == EnvDTE.vsCommandStatusTextWanted.vsCommandStatusTextWantedNone && commandName == "MCXDoc.Connect.MCXDoc" )
 			{
-				status = (EnvDTE.vsCommandStatus) vsCommandStatus.vsCommandStatusSupported|vsCommandStatus.vsCommandStatusEnabled;
+				status = vsCommandStatus.vsCommandStatusSupported|vsCommandStatus.vsCommandStatusEnabled;
 			}
 		}
 
@@ -859,7 +859,7 @@ namespace MCXDoc
 			{
 				string		SearchData = e.Name + "(";
 				FileName = System.IO.Path.ChangeExtension(FileName, ".h");
-				Project p = (Project) e.ProjectItem.ContainingProject;
+				Project p = e.ProjectItem.ContainingProject;
 				
 				foreach(object o in p.ProjectItems)
 				{
@@ -870,7 +870,7 @@ namespace MCXDoc
 						// Opening the header makes it the active document, which the next line
 						// relies on to get its text.
 						fpi.Open(EnvDTE.Constants.vsViewKindCode);
-						TextDocument td = (TextDocument) (_Application.DTE.ActiveDocument.Object("TextDocument"));
+						TextDocument td = (TextDocument) _Application.DTE.ActiveDocument.Object("TextDocument");
 						ep = td.CreateEditPoint(td.StartPoint);
 
 						EditPoint	tpMatchStart = null;
@@ -899,7 +899,7 @@ namespace MCXDoc
 					// used instead; code model item indexes start at 1.
 					for(int i=0; i<e.Children.Count; ++i)
 					{
-						CodeElement		ce = (CodeElement) e.Children.Item(i+1);
+						CodeElement		ce = e.Children.Item(i+1);
 
 						try
 						{
