@@ -165,8 +165,7 @@ namespace MCXDoc
 				case LineType.VARIABLE:
 					// A function or variable whose nearest nonblank line above is already a "///"
 					// comment gets no new skeleton, so a comment block keeps only one summary.
-					LineType	ltPrev = GetLineType(prevLine);
-					if(ltPrev == LineType.COMMENT)
+					if(GetLineType(prevLine) == LineType.COMMENT)
 						return;
 					break;
 			}
@@ -190,16 +189,11 @@ namespace MCXDoc
 					GetCommentListing(nextLine, ref al);
 					break;
 			}
-			// The inserted fragments are copied to an array first so they can be written in their
-			// listed order.
-			string[]			ss = new String[al.Count];
-			al.CopyTo(0, ss, 0, al.Count);
-
 			// Text goes after the "///" the user typed, which is why every listing starts with
 			// "<summary>" without a leading "///".
 			ep.EndOfLine();
 
-			foreach(string s in ss)
+			foreach(string s in al)
 			{
 				ep.Insert(s);
 			}
@@ -304,7 +298,7 @@ namespace MCXDoc
 			// matches while "x;" stays UNKNOWN.
 			if(index >= 0)
 			{
-				string t = text.Substring(0, text.IndexOf(";")).Trim();
+				string t = text.Substring(0, index).Trim();
 				string [] ss = t.Split(' ');
 				if(ss.Length >= 2)
 				{
@@ -380,9 +374,8 @@ namespace MCXDoc
 				// "int y = 0" give "a", "x" and "y".
 				string		[]argarry = arg.Split('=')[0].Trim().Split(' ');
 
-				string		Temp = argarry[argarry.Length-1];
 				string		arg1 = String.Format("{0}///<param name=\"{1}\"> </param>",
-									LeadingSpaces, Temp);
+									LeadingSpaces, argarry[argarry.Length-1]);
 				if(i < arglist.Length-1)
 				{
 					arg1 += "\n";
