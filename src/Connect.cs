@@ -347,12 +347,12 @@ namespace MCXDoc
 			al.Add(String.Format("{0}/// \n", LeadingSpaces));
 			al.Add(String.Format("{0}///</summary>", LeadingSpaces));
 
-			int		middleR	= s.IndexOf("(") + 1;
-			int		middleL = s.IndexOf(")");
+			int		middleStart	= s.IndexOf("(") + 1;
+			int		middleEnd	= s.IndexOf(")");
 
 			// Uses the first '(' and the first ')'; for "int Add(int a, int b)" middle is "int a,
 			// int b".
-			string		middle	= s.Substring(middleR, middleL-middleR).Trim();
+			string		middle	= s.Substring(middleStart, middleEnd-middleStart).Trim();
 
 			string[]		arglist = middle.Split(new char[]{','});
 			int	t=0;
@@ -387,7 +387,7 @@ namespace MCXDoc
 
 			// Everything before '(' is split to decide on a returns tag: a single word (a
 			// constructor, or a name alone) or a leading "void" gets none.
-			string	begin = s.Substring(indexLeading, middleR-indexLeading-1);
+			string	begin = s.Substring(indexLeading, middleStart-indexLeading-1);
 
 			
 			string[]	s1 = begin.Split(' ', '\t');
@@ -491,10 +491,10 @@ namespace MCXDoc
 				Project		p = (Project) o;
 				if(p.Kind == prjKindVCProject)
 				{
-					string s1 = p.ConfigurationManager.ActiveConfiguration.Properties.Item("ManagedExtensions").Value.ToString();
+					string managedExtensions = p.ConfigurationManager.ActiveConfiguration.Properties.Item("ManagedExtensions").Value.ToString();
 					// A Visual C++ project without managed extensions is passed over, like a project
 					// that is not Visual C++.
-					if(s1 != "True")
+					if(managedExtensions != "True")
 						continue;
 					if(!done)
 					{
@@ -838,8 +838,8 @@ namespace MCXDoc
 		private XmlDocument GetXMLDocumentation(CodeElement e)
 		{
 			XmlDocument			xmlD = new XmlDocument();
-			XmlNode				dummy = xmlD.CreateNode(XmlNodeType.Element, "Documentation", "");
-			xmlD.AppendChild(dummy);
+			XmlNode				documentation = xmlD.CreateNode(XmlNodeType.Element, "Documentation", "");
+			xmlD.AppendChild(documentation);
 
 			System.Collections.ArrayList al = new System.Collections.ArrayList();
 
@@ -866,13 +866,13 @@ namespace MCXDoc
 						TextDocument td = (TextDocument) _Application.DTE.ActiveDocument.Object("TextDocument");
 						ep = td.CreateEditPoint(td.StartPoint);
 
-						EditPoint	tpMatchStart = null;
+						EditPoint	tpMatchEnd = null;
 						TextRanges	tTextRanges = null;
-						ep.FindPattern(SearchData, 0, ref tpMatchStart, ref tTextRanges);
-						if(tpMatchStart == null)
+						ep.FindPattern(SearchData, 0, ref tpMatchEnd, ref tTextRanges);
+						if(tpMatchEnd == null)
 							break;
 
-						ep.MoveToPoint(tpMatchStart);
+						ep.MoveToPoint(tpMatchEnd);
 						break;
 					}
 				}
@@ -978,7 +978,7 @@ namespace MCXDoc
 			{
 				// Comment text that is not well-formed XML is reported and dropped, leaving the
 				// member without documentation children.
-				dummy.InnerXml = s1.ToString();
+				documentation.InnerXml = s1.ToString();
 			}
 			catch(Exception ex)
 			{
