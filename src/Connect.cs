@@ -868,7 +868,7 @@ namespace MCXDoc
 
 						EditPoint	tpMatchEnd = null;
 						TextRanges	tTextRanges = null;
-						ep.FindPattern(SearchData, 0, ref tpMatchEnd, ref tTextRanges);
+						ep.FindPattern(SearchData, (int) vsFindOptions.vsFindOptionsNone, ref tpMatchEnd, ref tTextRanges);
 						if(tpMatchEnd == null)
 							break;
 
